@@ -1,0 +1,11 @@
+using Mirror;
+using UnityEngine;
+
+
+
+
+public class GameNetworkPlayer : NetworkBehaviour
+{
+    
+
+}
