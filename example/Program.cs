@@ -1,0 +1,13 @@
+// Starts the console host on standard input: `dotnet run --project example`.
+using System;
+
+namespace Example
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+            new ConsoleHost(Console.Out).Run(Console.In);
+        }
+    }
+}
