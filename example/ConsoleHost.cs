@@ -20,6 +20,8 @@ namespace Example
             this.output = output;
             Engine.Out = output;
             ExampleScene.Build();
+            // The first frame runs before any input, as on screen: Start wires the buttons.
+            Engine.Frame();
             Engine.Flush();
         }
 

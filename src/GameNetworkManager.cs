@@ -14,6 +14,7 @@ public class GameNetworkManager : NetworkManager
     public override void Awake()
     {
         base.Awake();
+        playerManager = playerManagerGo.GetComponent<HNS_PlayerManager>();
 
         // Two null slots let Refresh assign by index for two players; a third player would go out
         // of range.

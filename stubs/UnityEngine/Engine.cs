@@ -103,6 +103,7 @@ namespace UnityEngine
         {
             if (repeats > 0) Out.WriteLine($"  (repeated {repeats} more times)");
             repeats = 0;
+            lastLine = null;
         }
 
         internal static void Error(Exception e)

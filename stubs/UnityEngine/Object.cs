@@ -15,7 +15,7 @@ namespace UnityEngine
         static int nextId;
         readonly int instanceId = ++nextId;
         internal bool destroyed;
-        public string name;
+        public virtual string name { get; set; }
 
         public int GetInstanceID() => instanceId;
 
@@ -138,7 +138,6 @@ namespace UnityEngine
         {
             Component c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
-            c.name = name;
             components.Add(c);
             return c;
         }
@@ -184,6 +183,7 @@ namespace UnityEngine
     {
         internal bool awoken;
         public GameObject gameObject { get; internal set; }
+        public override string name { get => gameObject.name; set => gameObject.name = value; }
         public Transform transform => gameObject.transform;
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public bool CompareTag(string t) => gameObject.CompareTag(t);
