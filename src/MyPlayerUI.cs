@@ -99,10 +99,11 @@ public class MyPlayerUI : NetworkBehaviour {
     public void OnThrowPower(Power power) {
         if(power != null) {
             Debug.Log(power.gameObject.name + "thrown");
-            // Fill 0 frees the slot for the next grab; the slot's owner reference is left as it
-            // is.
+            // Fill 0 frees the slot for the next grab, and the owner is cleared so GetHighlighted
+            // no longer hands back the thrown power.
             power.GetAssociatedSlot().SetFillAmount(0);
             power.GetAssociatedSlot().SetLabel("");
+            power.GetAssociatedSlot().ClearOwner();
             power.SetAssociatedSlot(null);
         }
         else {
