@@ -150,7 +150,7 @@ namespace UnityEngine
         }
 
         // One frame: Start, one physics step (FixedUpdate, trigger and collision messages) while time
-        // runs, Update, animators, coroutines, LateUpdate, then the destroys that are due.
+        // runs, Update, coroutines, animators, LateUpdate, then the destroys that are due.
         public static void Frame()
         {
             Time.Advance();
@@ -162,6 +162,11 @@ namespace UnityEngine
             }
             RunStarts();
             Call("Update");
+            foreach (Coroutine c in coroutines.ToList())
+            {
+                if (!Runs(c.owner)) coroutines.Remove(c);
+                else if (c.Ready && !c.Step()) coroutines.Remove(c);
+            }
             foreach (Animator a in Object.FindObjectsOfType<Animator>())
             {
                 try
@@ -172,11 +177,6 @@ namespace UnityEngine
                 {
                     Error(e);
                 }
-            }
-            foreach (Coroutine c in coroutines.ToList())
-            {
-                if (!Runs(c.owner)) coroutines.Remove(c);
-                else if (c.Ready && !c.Step()) coroutines.Remove(c);
             }
             Call("LateUpdate");
             foreach ((Object obj, float time) d in destroyQueue.ToList())
