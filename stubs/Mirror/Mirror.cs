@@ -84,7 +84,6 @@ namespace Mirror
     {
         public uint netId { get; internal set; }
         public NetworkConnectionToClient connectionToClient { get; internal set; }
-        public bool isServer => NetworkServer.active && netId != 0;
         public bool hasAuthority => connectionToClient != null && connectionToClient == NetworkServer.localConnection;
         public bool isLocalPlayer => hasAuthority && connectionToClient.identity == this;
 
@@ -104,7 +103,6 @@ namespace Mirror
         public NetworkIdentity netIdentity => GetComponent<NetworkIdentity>();
         public uint netId => netIdentity != null ? netIdentity.netId : 0;
         public bool isServer => NetworkServer.active;
-        public bool isClient => NetworkClient.active;
         public bool hasAuthority => netIdentity != null && netIdentity.hasAuthority;
         public bool isLocalPlayer => netIdentity != null && netIdentity.isLocalPlayer;
         public NetworkConnectionToClient connectionToClient => netIdentity != null ? netIdentity.connectionToClient : null;
@@ -228,20 +226,14 @@ namespace Mirror
         }
     }
 
-    public class SyncList<T> : IList<T>
+    public class SyncList<T> : IEnumerable<T>
     {
         readonly List<T> items = new List<T>();
         public int Count => items.Count;
-        public bool IsReadOnly => false;
         public T this[int index] { get => items[index]; set => items[index] = value; }
         public void Add(T item) => items.Add(item);
         public bool Remove(T item) => items.Remove(item);
         public bool Contains(T item) => items.Contains(item);
-        public int IndexOf(T item) => items.IndexOf(item);
-        public void Insert(int index, T item) => items.Insert(index, item);
-        public void RemoveAt(int index) => items.RemoveAt(index);
-        public void Clear() => items.Clear();
-        public void CopyTo(T[] array, int index) => items.CopyTo(array, index);
 
         // Index-based, so the list may change while it is walked.
         public IEnumerator<T> GetEnumerator()

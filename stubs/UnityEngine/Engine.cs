@@ -244,7 +244,6 @@ namespace UnityEngine
         public const float Step = 0.02f;
         public static float timeScale { get; set; } = 1;
         public static float deltaTime { get; private set; }
-        public static float fixedDeltaTime => Step;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
@@ -279,7 +278,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetMouseButton(int button) => mouseHeld.Contains(button);
         public static bool GetMouseButtonDown(int button) => mouseDown.Contains(button);
 
         // Hosting: a press is down on the next frame only, and held until released.
@@ -304,7 +302,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.Print(message?.ToString());
-        public static void LogWarning(object message) => Engine.Print("warning: " + message);
         public static void LogError(object message) => Engine.Print("error: " + message);
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }

@@ -27,9 +27,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
-        public Transform transform => collider.transform;
     }
 
     public class Collision
@@ -125,7 +123,7 @@ namespace UnityEngine
                     far = MathF.Min(far, MathF.Max(t1, t2));
                     miss = near > far + 1e-5f;
                 }
-                if (!miss) hits.Add(new RaycastHit { collider = c, distance = near, point = origin + d * near });
+                if (!miss) hits.Add(new RaycastHit { collider = c, distance = near });
             }
             return hits.ToArray();
         }
