@@ -80,7 +80,7 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
                     object value = f.GetValue(from);
                     if (value is Object o) f.SetValue(to, map.TryGetValue(o, out Object c) ? c : o);
-                    else if (value is IList list && !(value is IEnumerable<char>) && (list.GetType().IsArray || list.GetType().GetGenericTypeDefinition() == typeof(List<>)))
+                    else if (value is IList list && (list.GetType().IsArray || list.GetType().IsGenericType && list.GetType().GetGenericTypeDefinition() == typeof(List<>)))
                     {
                         IList copy = list.GetType().IsArray ? Array.CreateInstance(list.GetType().GetElementType(), list.Count) : (IList)Activator.CreateInstance(list.GetType());
                         for (int i = 0; i < list.Count; i++)
