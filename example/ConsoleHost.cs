@@ -66,8 +66,9 @@ namespace Example
 
         static void Hold(Action press, Action release, string[] w)
         {
+            int frames = w.Length > 2 ? int.Parse(w[2]) : 1;
             press();
-            Frames(w.Length > 2 ? int.Parse(w[2]) : 1);
+            Frames(frames);
             release();
         }
 
