@@ -19,21 +19,22 @@ public class MainEntry : MonoBehaviour
 
     public void Awake()
     {
-        // Only the first entry found survives, and later duplicates are destroyed, so GameFlow is
-        // initialized through this path once per scene load.
+        // The persistent entry (Instance, or the first one found when none is set yet) survives, and
+        // the other entries are destroyed, so GameFlow is initialized through this path once per scene load.
         MainEntry[] entries = FindObjectsOfType<MainEntry>();
         if(entries.Length > 1)
         {
-            for(int i = 1; i<entries.Length; i++)
+            if(Instance == null) Instance = entries[0];
+            for(int i = 0; i<entries.Length; i++)
             {
-                Destroy(entries[i].gameObject);
+                if(entries[i] != Instance) Destroy(entries[i].gameObject);
             }
 
             Debug.Log("Multiple entries deleted");
         }
         else
         {
-            // Instance is set only when this is the sole entry.
+            // With no other entry, this one is the persistent entry.
             Instance = this;
         }
         DontDestroyOnLoad(gameObject);

@@ -145,7 +145,8 @@ public class PlayerController : NetworkBehaviour
     [Command(requiresAuthority = false)] // 1. client -> 2. server -> 3. all clients
     void CmdSetLifeValue(float damage)
     {
-        lifeValueToPass = damage;
+        // One call takes off at most one hit, and raises the life only to reset it after death.
+        lifeValueToPass = Mathf.Clamp(damage, lifeValueToPass - DAMAGE_RATE, lifeValueToPass > 0 ? lifeValueToPass : 1);
     }
 
     const float DAMAGE_RATE = 0.05f;
@@ -238,8 +239,9 @@ public class PlayerController : NetworkBehaviour
         TargetUpdateFootStep();
     }
 
+    // The states come from the calling client: the server's copy of them is not synced.
     [Command(requiresAuthority = false)]
-    private void CmdUpdateFootstep()
+    private void CmdUpdateFootstep(bool onGround, bool isClimbing, bool isCrouching)
     {
         if (!onGround || isClimbing || isCrouching) return;
 
@@ -568,7 +570,7 @@ public class PlayerController : NetworkBehaviour
             onGround = false;
         }
 
-        CmdUpdateFootstep();
+        CmdUpdateFootstep(onGround, isClimbing, isCrouching);
         Crouch();
         VisionCheck();
         SelectPower();
@@ -660,7 +662,7 @@ public class PlayerController : NetworkBehaviour
             Debug.Log("----------SCORE ++-------------");
             score++;
             SetScore(score);
-            uiSound.PlayScoreSound();
+            TargetPlayScoreSound();
             CmdPlayRespawnSound();
         }
 
@@ -682,6 +684,12 @@ public class PlayerController : NetworkBehaviour
     public void TargetPlayRespawnSound()
     {
         uiSound.PlayRespawnSound();
+    }
+
+    [TargetRpc]
+    public void TargetPlayScoreSound()
+    {
+        uiSound.PlayScoreSound();
     }
 
     [Server]

@@ -46,6 +46,8 @@ public class PowerSpawner : NetworkBehaviour {
         Vector3 spawnPosition = new Vector3(Random.Range(-20, 20), transform.position.y + 1.3f, Random.Range(-20, 20));
         // 0 to 99: values under 25 give a teleportation power (25%), the rest a bird power (75%).
         int coin = Random.Range(0, 100);
+        if(!NetworkClient.active) { return; }
+        if(!NetworkClient.ready) { return;}
 
         GameObject instance = null; 
         if(coin < 25) {
@@ -54,11 +56,6 @@ public class PowerSpawner : NetworkBehaviour {
         else if(coin >= 25) {
             instance = Instantiate(birdPowerPrefab, spawnPosition, Quaternion.identity);
         }
-
-        // The object is already instantiated here, so returning early leaves a local copy that is
-        // never spawned or tracked.
-        if(!NetworkClient.active) { return; }
-        if(!NetworkClient.ready) { return;}
 
         // Tracked in the list before spawning so Update can age it and remove it.
         powersInventory.Add(instance);
@@ -78,7 +75,8 @@ public class PowerSpawner : NetworkBehaviour {
             timeToSpawn = Random.Range(1, 3);
         }
         // Each power's life-time management
-        foreach (GameObject powerInstance in powersInventory) {
+        // A copy, as an expired power leaves the list while it is walked.
+        foreach (GameObject powerInstance in new List<GameObject>(powersInventory)) {
             Power powerScript = powerInstance.GetComponent<Power>();
             powerScript.UpdateLife();
 

@@ -20,8 +20,6 @@ public class UISound : MonoBehaviour
     public void PlayValidationSound()
     {
         StartCoroutine(WaitIfSoundIsPlaying());
-        uiSound_Source.clip = validationSoundClip;
-        uiSound_Source.Play();
     }
 
     IEnumerator WaitIfSoundIsPlaying()
@@ -30,6 +28,8 @@ public class UISound : MonoBehaviour
         {
             yield return null;
         }
+        uiSound_Source.clip = validationSoundClip;
+        uiSound_Source.Play();
     }
 
     public void PlayAlertSound()

@@ -55,6 +55,23 @@ public class PowerTests : GameTest
     }
 
     [Fact]
+    public void An_expiring_power_leaves_the_next_one_ageing_and_no_power_is_made_while_the_client_is_not_ready()
+    {
+        while (PowerSpawner.Instance.powersInventory.Count < 2) Run("frames 10");
+        Power first = PowerSpawner.Instance.powersInventory[0].GetComponent<Power>();
+        Power second = PowerSpawner.Instance.powersInventory[1].GetComponent<Power>();
+        first.remaining_life_time = 0.01f;
+        float life = second.remaining_life_time;
+        Run("frames 1");
+        Assert.True(first == null);
+        Assert.Equal(life - Time.deltaTime, second.remaining_life_time, 4);
+
+        typeof(NetworkClient).GetProperty("ready").SetValue(null, false);
+        Run("frames 200");
+        Assert.All(Object.FindObjectsOfType<Power>(), p => Assert.Contains(p.netIdentity, NetworkServer.spawned.Values));
+    }
+
+    [Fact]
     public void The_tooltip_shows_while_a_player_is_in_the_power_trigger()
     {
         Power power = WaitFor<Power>();
