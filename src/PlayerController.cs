@@ -89,8 +89,8 @@ public class PlayerController : NetworkBehaviour
     void HandleSpineRotation(Vector2 lookDirection)
     {
         lastLookDirection += new Vector3(-lookDirection.y * sensitivityY, lookDirection.x * sensitivityX);
-        lastLookDirection.x = Mathf.Clamp(lastLookDirection.x, -70, groundDecel);
-        lastLookDirection.y = Mathf.Clamp(lastLookDirection.y, -70, groundDecel);
+        lastLookDirection.x = Mathf.Clamp(lastLookDirection.x, -70, 70);
+        lastLookDirection.y = Mathf.Clamp(lastLookDirection.y, -70, 70);
         spine.transform.forward = (spine.transform.position - cinemachineFreeLookCamera.transform.forward).normalized;
         spine.localEulerAngles = lastLookDirection;
     }
