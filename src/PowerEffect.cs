@@ -6,7 +6,7 @@ public class PowerEffect : MonoBehaviour
 
     void Start()
     {
-        GameObject uiParticle = Instantiate(powerParticle, transform.position, Quaternion.identity);
+        Instantiate(powerParticle, transform.position, Quaternion.identity);
     }
 
 }
