@@ -49,17 +49,17 @@ public class PowerSpawner : NetworkBehaviour {
         if(!NetworkClient.active) { return; }
         if(!NetworkClient.ready) { return;}
 
-        GameObject instance = null; 
+        GameObject powerInstance = null; 
         if(coin < 25) {
-            instance = Instantiate(teleportationPowerPrefab, spawnPosition, Quaternion.identity);
+            powerInstance = Instantiate(teleportationPowerPrefab, spawnPosition, Quaternion.identity);
         }
         else if(coin >= 25) {
-            instance = Instantiate(birdPowerPrefab, spawnPosition, Quaternion.identity);
+            powerInstance = Instantiate(birdPowerPrefab, spawnPosition, Quaternion.identity);
         }
 
         // Tracked in the list before spawning so Update can age it and remove it.
-        powersInventory.Add(instance);
-        NetworkServer.Spawn(instance);
+        powersInventory.Add(powerInstance);
+        NetworkServer.Spawn(powerInstance);
     }
 
     [ServerCallback]
