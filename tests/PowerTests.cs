@@ -12,11 +12,15 @@ public class PowerTests : GameTest
         Run("click Host", "click JoinLocal");
     }
 
+    // A power with no other near it, so a grab takes it alone.
     T WaitFor<T>() where T : Power
     {
-        for (int i = 0; i < 400 && Find<T>() == null; i++) Run("frames 10");
-        return Find<T>();
+        for (int i = 0; i < 400 && Alone<T>() == null; i++) Run("frames 10");
+        return Alone<T>();
     }
+
+    static T Alone<T>() where T : Power => Object.FindObjectsOfType<T>().FirstOrDefault(p =>
+        Object.FindObjectsOfType<Power>().All(o => o == p || Vector3.Distance(o.transform.position, p.transform.position) > 3));
 
     // Walks the host's player onto the power and holds I there.
     string Grab(Power power)
